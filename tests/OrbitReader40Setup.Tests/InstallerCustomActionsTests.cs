@@ -1,0 +1,78 @@
+using System.Collections;
+using System.Configuration.Install;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+namespace OrbitReader40.Install.Tests
+{
+    // The current directory stands for C:\ and belongs to the whole process: these tests run one at a time.
+    [Collection("Installer")]
+    public class InstallerCustomActionsTests
+    {
+        // Mono's installutil calls the protected OnBeforeInstall by reflection before Install.
+        private static void OnBeforeInstall(Installer installer, IDictionary state)
+        {
+            try
+            {
+                typeof(Installer).GetMethod("OnBeforeInstall", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(installer, new object[] { state });
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        [Fact]
+        public void InstallOnA64BitWindowsRegistersTheDriverOnce()
+        {
+            using (InstallerLayout layout = new InstallerLayout())
+            {
+                InstallerCustomActions installer = new InstallerCustomActions();
+                Hashtable state = new Hashtable();
+                OnBeforeInstall(installer, state);
+                installer.Install(state);
+
+                Assert.Equal(new[] { InstallerLayout.AddCall }, layout.DriverUtilityCalls);
+            }
+        }
+
+        [Fact]
+        public void BeforeInstallOnA32BitWindowsRemovesTheDriverAndStopsTheSetup()
+        {
+            using (InstallerLayout layout = new InstallerLayout(is64Bit: false))
+            {
+                InstallException e = Assert.Throws<InstallException>(() => OnBeforeInstall(new InstallerCustomActions(), new Hashtable()));
+
+                Assert.Equal("This insaller is for 64 bit OS.", e.Message);
+                Assert.Equal(new[] { InstallerLayout.RemoveCall }, layout.DriverUtilityCalls);
+                Assert.False(Directory.Exists(InstallerLayout.DriverFolder));
+                Assert.False(File.Exists(InstallerLayout.Shortcut));
+            }
+        }
+
+        [Fact]
+        public void RollbackRemovesTheDriver()
+        {
+            using (InstallerLayout layout = new InstallerLayout())
+            {
+                new InstallerCustomActions().Rollback(new Hashtable());
+
+                Assert.Equal(new[] { InstallerLayout.RemoveCall }, layout.DriverUtilityCalls);
+                Assert.False(Directory.Exists(InstallerLayout.DriverFolder));
+                Assert.False(File.Exists(InstallerLayout.Shortcut));
+            }
+        }
+
+        [Fact]
+        public void InstallCompletesWithoutDriverUtility()
+        {
+            using (InstallerLayout layout = new InstallerLayout(withDriverUtility: false))
+            {
+                new InstallerCustomActions().Install(new Hashtable());
+
+                Assert.Empty(layout.DriverUtilityCalls);
+            }
+        }
+    }
+}
