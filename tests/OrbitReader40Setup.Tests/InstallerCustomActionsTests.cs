@@ -74,5 +74,31 @@ namespace OrbitReader40.Install.Tests
                 Assert.Empty(layout.DriverUtilityCalls);
             }
         }
+
+        [Fact]
+        public void UninstallRemovesTheDriverAndTheLoggedOnUsersKeyMaps()
+        {
+            using (InstallerLayout layout = new InstallerLayout())
+            {
+                new InstallerCustomActions().Uninstall(null);
+
+                Assert.Equal(new[] { InstallerLayout.RemoveCall }, layout.DriverUtilityCalls);
+                Assert.False(Directory.Exists(InstallerLayout.DriverFolder));
+                Assert.False(File.Exists(InstallerLayout.Shortcut));
+                Assert.All(InstallerLayout.CurrentUserKeyMaps, keyMap => Assert.False(File.Exists(keyMap)));
+                Assert.True(File.Exists(InstallerLayout.OtherUserKeyMap));
+            }
+        }
+
+        [Fact]
+        public void UninstallCompletesWhenNothingIsInstalled()
+        {
+            using (InstallerLayout layout = new InstallerLayout(installed: false))
+            {
+                new InstallerCustomActions().Uninstall(null);
+
+                Assert.Equal(new[] { InstallerLayout.RemoveCall }, layout.DriverUtilityCalls);
+            }
+        }
     }
 }

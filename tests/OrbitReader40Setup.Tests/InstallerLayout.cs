@@ -14,11 +14,13 @@ namespace OrbitReader40.Install.Tests
         public const string Shortcut = "C:\\Program Files\\Freedom Scientific\\Shared\\Drivers\\Braille\\1.0\\ThirdParty\\uninstaller.exe.lnk";
         public const string AddCall = "/type b /action a /d OrbitReader40 /n OR40 /l OrbitReader40 /p USB /default";
         public const string RemoveCall = "/type b /action r /l OrbitReader40";
+        public static readonly string[] CurrentUserKeyMaps = { KeyMap(Environment.UserName, "enu"), KeyMap(Environment.UserName, "VoiceProfiles") };
+        public static readonly string OtherUserKeyMap = KeyMap("other" + Environment.UserName, "enu");
 
         private readonly string _previousDirectory = Directory.GetCurrentDirectory();
         private readonly string _root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-        public InstallerLayout(bool is64Bit = true, bool withDriverUtility = true)
+        public InstallerLayout(bool is64Bit = true, bool withDriverUtility = true, bool installed = true)
         {
             Directory.CreateDirectory(_root);
             Directory.SetCurrentDirectory(_root);
@@ -33,9 +35,19 @@ namespace OrbitReader40.Install.Tests
                 Process.Start("chmod", "+x \"" + nested + "\"").WaitForExit();
                 File.Copy(nested, "C:\\Program Files\\Freedom Scientific\\Utilities\\DriverUtility.exe");
             }
+            if (!installed)
+                return;
             Directory.CreateDirectory(DriverFolder);
             File.WriteAllText(Path.Combine(DriverFolder, "OrbitReader40.dll"), "driver");
             File.WriteAllText(Shortcut, "shortcut");
+            foreach (string keyMap in CurrentUserKeyMaps)
+                File.WriteAllText(keyMap, "key map");
+            File.WriteAllText(OtherUserKeyMap, "key map");
+        }
+
+        private static string KeyMap(string user, string folder)
+        {
+            return "C:\\Users\\" + user + "\\AppData\\Roaming\\Freedom Scientific\\JAWS\\18.0\\Settings\\" + folder + "\\Default.jkm";
         }
 
         public string[] DriverUtilityCalls
