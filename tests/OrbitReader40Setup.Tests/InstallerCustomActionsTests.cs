@@ -23,6 +23,14 @@ namespace OrbitReader40.Install.Tests
             }
         }
 
+        // The remove call is logged once, and the driver folder and the uninstaller shortcut are gone.
+        private static void AssertDriverRemoved(InstallerLayout layout)
+        {
+            Assert.Equal(new[] { InstallerLayout.RemoveCall }, layout.DriverUtilityCalls);
+            Assert.False(Directory.Exists(InstallerLayout.DriverFolder));
+            Assert.False(File.Exists(InstallerLayout.Shortcut));
+        }
+
         [Fact]
         public void InstallOnA64BitWindowsRegistersTheDriverOnce()
         {
@@ -45,9 +53,7 @@ namespace OrbitReader40.Install.Tests
                 InstallException e = Assert.Throws<InstallException>(() => OnBeforeInstall(new InstallerCustomActions(), new Hashtable()));
 
                 Assert.Equal("This insaller is for 64 bit OS.", e.Message);
-                Assert.Equal(new[] { InstallerLayout.RemoveCall }, layout.DriverUtilityCalls);
-                Assert.False(Directory.Exists(InstallerLayout.DriverFolder));
-                Assert.False(File.Exists(InstallerLayout.Shortcut));
+                AssertDriverRemoved(layout);
             }
         }
 
@@ -58,9 +64,7 @@ namespace OrbitReader40.Install.Tests
             {
                 new InstallerCustomActions().Rollback(new Hashtable());
 
-                Assert.Equal(new[] { InstallerLayout.RemoveCall }, layout.DriverUtilityCalls);
-                Assert.False(Directory.Exists(InstallerLayout.DriverFolder));
-                Assert.False(File.Exists(InstallerLayout.Shortcut));
+                AssertDriverRemoved(layout);
             }
         }
 
@@ -82,9 +86,7 @@ namespace OrbitReader40.Install.Tests
             {
                 new InstallerCustomActions().Uninstall(null);
 
-                Assert.Equal(new[] { InstallerLayout.RemoveCall }, layout.DriverUtilityCalls);
-                Assert.False(Directory.Exists(InstallerLayout.DriverFolder));
-                Assert.False(File.Exists(InstallerLayout.Shortcut));
+                AssertDriverRemoved(layout);
                 Assert.All(InstallerLayout.CurrentUserKeyMaps, keyMap => Assert.False(File.Exists(keyMap)));
                 Assert.True(File.Exists(InstallerLayout.OtherUserKeyMap));
             }
