@@ -299,8 +299,7 @@ namespace OrbitReader40.Install
                 topmostForm.Focus();
                 topmostForm.BringToFront();
                 topmostForm.TopMost = true;
-                DialogResult result;
-                result = MessageBox.Show(topmostForm, message, title, buttons);
+                DialogResult result = MessageBox.Show(topmostForm, message, title, buttons);
                 topmostForm.Dispose();
                 return result;
             }
